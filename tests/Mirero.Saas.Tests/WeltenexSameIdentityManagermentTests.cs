@@ -50,17 +50,19 @@ namespace Mirero.Saas.Tests
         public async Task Update_adds_new_accounts_copies_matched_ones_deletes_missing_ones_and_keeps_tenant_0_rows()
         {
             var link = await CreateLinkAsync("a", (1, 10), (2, 20), (0, 40));
-            var kept = link.IdentityAccontEntities[0];
-            kept.UserName = "renamed";
+            var first = link.IdentityAccontEntities[0];
+            // Matched by tenant and user alone; it carries no Id.
+            var kept = new WeltenexSameIdentityAccountDo { TenantId = 1, UserId = 10, UserName = "renamed" };
             var added = new WeltenexSameIdentityAccountDo { TenantId = 3, UserId = 30 };
             link.IdentityAccontEntities = new List<WeltenexSameIdentityAccountDo> { kept, added };
-            link.LastAccont = kept.Id;
+            link.LastAccont = first.Id;
 
             await CallAsync(m => m.UpdateAsync(link));
 
             var stored = StoredAccounts();
             Assert.Equal(new[] { 1, 0, 3 }, stored.Select(a => a.TenantId));
             Assert.Equal("renamed", stored[0].UserName);
+            Assert.Equal(first.Id, stored[0].Id);
             Assert.Equal(link.Id, stored[2].FId);
             Assert.Equal(stored[2].Id, added.Id);
             Assert.Equal(kept.Id, (await CallAsync(m => m.GetSameIdentityAsync(1, 10))).LastAccont);

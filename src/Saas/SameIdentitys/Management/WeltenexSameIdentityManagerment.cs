@@ -84,8 +84,9 @@ namespace Mirero.Saas.SameIdentitys.Management
                     if (sameDo != null)
                     {
                         sameDo.FId = entity.Id;
-                        // Copies every mapped field, Id included, from the incoming item onto the
-                        // tracked row.
+                        sameDo.Id = item.Id;
+                        // Copies every mapped field from the incoming item onto the tracked row,
+                        // which keeps its own Id.
                         ObjectMapper.Map(sameDo, item);
                     }
                     else
