@@ -9,8 +9,8 @@ namespace Mirero.Saas.SameIdentitys.Management
     public interface IWeltenexSameIdentityManagerment
     {
         Task DeleteSameIdentityAsync(long id);
-        Task<WeltenexSameIdentityDo> CreateAsync(WeltenexSameIdentityDo sameIdentityEntity);
-        Task<WeltenexSameIdentityDo> UpdateAsync(WeltenexSameIdentityDo sameIdentityEntity);
+        Task<WeltenexSameIdentityDo> CreateAsync(WeltenexSameIdentityDo sameIdentityDo);
+        Task<WeltenexSameIdentityDo> UpdateAsync(WeltenexSameIdentityDo sameIdentityDo);
         Task DeleteAsync(long id);
 
         Task<WeltenexSameIdentityDo> GetSameIdentityAsync(int tenantId, long userId);
